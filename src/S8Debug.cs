@@ -54,7 +54,7 @@ namespace Belsavel.Core
       self.AssertValue(condition, rawMessage, args);
       // A failed assert shows the dialog and also logs the message as a warning; AssertFeature
       // only shows the dialog.
-      self.LogValue(rawMessage, Debug.LogWarning, args);
+      new S8Debug().LogValue(rawMessage, Debug.LogWarning, args);
     }
 
     [Conditional("DEBUG")]

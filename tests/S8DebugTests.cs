@@ -76,11 +76,12 @@ namespace Belsavel.Core.Tests
       Host.RunGUI();
       Assert.Equal("", TakeOutput());
 
-      S8Debug.Assert(false, "hp {0}", -1);
+      // The warning expands the list as fully as the dialog does.
+      S8Debug.Assert(false, "hp {0}", new List<int> { -1 });
       Host.RunGUI();
       Host.RunGUI(400, 300);
       Host.RunGUI();
-      Assert.Equal("Warning: hp -1\n" + kDialog + "hp -1\n" + kDialog + "hp -1\n", TakeOutput());
+      Assert.Equal("Warning: hp [\n-1,\n]\n" + kDialog + "hp [\n-1,\n]\n" + kDialog + "hp [\n-1,\n]\n", TakeOutput());
     }
 
     [Fact]
