@@ -96,7 +96,7 @@ namespace Belsavel.Core.Tests
     }
 
     [Fact]
-    public void LoggingDisabled_SilencesEveryJobUntilEnabledAgain()
+    public void LoggingDisabled_SilencesEveryCallUntilEnabledAgain()
     {
       S8Debug.loggingEnabled = false;
       S8Debug.Log("a");
